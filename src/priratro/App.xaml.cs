@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace priratro
+{
+    public partial class App : Application
+    {
+    }
+}
