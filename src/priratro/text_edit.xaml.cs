@@ -242,7 +242,7 @@ namespace priratro
             TextSelection fullText = this.input.Selection;
             if (fullText.Text == "")
             {
-                if (input.FontSize < 2 && k == -2)
+                if (input.FontSize + k < 2)
                 {
                     return;
                 }
