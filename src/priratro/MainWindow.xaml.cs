@@ -70,12 +70,11 @@ namespace priratro
             return (Color)ColorConverter.ConvertFromString(_colors[i]);
         }
 
-        //选中颜色, 设置画笔并保存
+        //选中颜色, 设置画笔
         void SelectColor(int i)
         {
             _colorIndex = i;
             _inkWin.ChangePenColor(GetColor(i));
-            Date_xml.SaveDefaultColor(i.ToString());
             // The current swatch gets a black frame, the others none.
             foreach (Border swatch in _colorPanel.Children)
             {
@@ -86,6 +85,7 @@ namespace priratro
         private void Color_Click(object sender, MouseButtonEventArgs e)
         {
             SelectColor((int)(sender as Border).Tag);
+            Date_xml.SaveDefaultColor(_colorIndex.ToString());
         }
 
         //右键 重新选择该色块的颜色
@@ -116,6 +116,7 @@ namespace priratro
         public void ChangeColor(bool next)
         {
             SelectColor((_colorIndex + (next ? 1 : -1) + _colors.Count) % _colors.Count);
+            Date_xml.SaveDefaultColor(_colorIndex.ToString());
         }
 
         /// <summary>
