@@ -29,6 +29,7 @@ namespace priratro
             //创建拖动图标
             _thumb = _image_Edit.GetThumb() ;
             img = _image_Edit.GetImg();
+            _thumb.Background = solidColor2;
             _thumb.DragDelta += new System.Windows.Controls.Primitives.DragDeltaEventHandler(DragDelta);
             _thumb.DragStarted += new System.Windows.Controls.Primitives.DragStartedEventHandler(DragStarted);
             _thumb.DragCompleted += new System.Windows.Controls.Primitives.DragCompletedEventHandler(DragCompleted);
@@ -112,6 +113,7 @@ namespace priratro
         //拖拽结束
         private void DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)
         {
+            _thumb.Background = solidColor2;
         }
 
         //隐藏

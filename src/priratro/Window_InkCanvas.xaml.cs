@@ -742,8 +742,9 @@ namespace priratro
                     }
 
                     // Ctrl replaces the outline with one point whose ellipse tip has the circle's
-                    // diameter, which draws a filled disc.
-                    if (Regex.IsMatch(_pressKey, "LeftCtrl"))
+                    // diameter, which draws a filled disc. A diameter of 0, before any drag, is
+                    // rejected by the ink API, so the outline is kept then.
+                    if (Regex.IsMatch(_pressKey, "LeftCtrl") && delta_radius > 0)
                     {
                         lp4 = new List<Point>
                         {
@@ -925,7 +926,7 @@ namespace priratro
             _capture_border_B.Visibility = Visibility.Visible;
             // These margins only make sure the masks start out of view. The first mouse move
             // positions all four.
-            _capture_border_L.Margin = new Thickness(0, 0, 0, 0);
+            _capture_border_L.Margin = new Thickness(0, 0, Width, 0);
             _capture_border_T.Margin = new Thickness(0, 0, Width, 0);
             _capture_border_R.Margin = new Thickness(0, 0, Width, 0);
             _capture_border_B.Margin = new Thickness(0, 0, Width, 0);

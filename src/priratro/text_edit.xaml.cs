@@ -122,6 +122,7 @@ namespace priratro
             border_bg.Visibility = Visibility.Hidden;
             border_bg.IsHitTestVisible = false;
             Window_InkCanvas._myInk_CanTouch = true;
+            changeSize = false;
         }
 
         //小画板 失去焦点

@@ -39,6 +39,8 @@ namespace ralvoto.Utils
                 GC.Collect();
                 return bmp;
             }
+            PlatformInvokeGDI32.DeleteDC(hMemDC);
+            PlatformInvokeUSER32.ReleaseDC(PlatformInvokeUSER32.GetDesktopWindow(), hScreenDC);
             return null;
         }
 
@@ -67,6 +69,8 @@ namespace ralvoto.Utils
                 GC.Collect();
                 return bmp;
             }
+            PlatformInvokeGDI32.DeleteDC(hMemDC);
+            PlatformInvokeUSER32.ReleaseDC(PlatformInvokeUSER32.GetDesktopWindow(), hScreenDC);
             return null;
         }
 
