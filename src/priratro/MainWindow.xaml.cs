@@ -41,7 +41,7 @@ namespace priratro
         //应用保存的设置
         private void InkWin_Loaded(object sender, RoutedEventArgs e)
         {
-            _opacitySlider.Value = Date_xml.GetDefaultOpciaty();
+            _opacitySlider.Value = Date_xml.GetDefaultOpacity();
             _inkWin.ChangePenOpacity((int)_opacitySlider.Value);
             _colors = Date_xml.GetAllColors();
             for (int i = 0; i < _colors.Count; i++)
@@ -140,7 +140,7 @@ namespace priratro
 
         private void Opacity_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            // The slider snaps to whole steps, which ChangePenOpacity and GetDefaultOpciaty need.
+            // The slider snaps to whole steps, which ChangePenOpacity and GetDefaultOpacity need.
             int opacity = (int)_opacitySlider.Value;
             _inkWin.ChangePenOpacity(opacity);
             Date_xml.SaveDefaultOpacity(opacity.ToString());

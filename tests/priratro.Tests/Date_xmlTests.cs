@@ -31,7 +31,7 @@ namespace priratro.Tests
             Assert.Equal("#FFFF0000", colors[0]);
             Assert.Equal(6, colors.Count);
             Assert.Equal(0, Date_xml.GetDefaultColorIndex());
-            Assert.Equal(50, Date_xml.GetDefaultOpciaty());
+            Assert.Equal(50, Date_xml.GetDefaultOpacity());
         }
 
         [Fact]
@@ -47,7 +47,7 @@ namespace priratro.Tests
 
             Assert.Equal(colors, Date_xml.GetAllColors());
             Assert.Equal(3, Date_xml.GetDefaultColorIndex());
-            Assert.Equal(70, Date_xml.GetDefaultOpciaty());
+            Assert.Equal(70, Date_xml.GetDefaultOpacity());
         }
 
         [Fact]
@@ -59,7 +59,7 @@ namespace priratro.Tests
             Assert.Throws<FormatException>(() => Date_xml.GetDefaultColorIndex());
 
             Date_xml.SaveDefaultOpacity("0.5");
-            Assert.Throws<FormatException>(() => Date_xml.GetDefaultOpciaty());
+            Assert.Throws<FormatException>(() => Date_xml.GetDefaultOpacity());
         }
     }
 }

@@ -60,7 +60,7 @@ namespace ralvoto.Utils
             int def = int.Parse(Blobs.Attribute("default").Value);
             return def;
         }
-        public static int GetDefaultOpciaty()
+        public static int GetDefaultOpacity()
         {
             XDocument xDoc = XDocument.Load(data_path);
             XElement xRoot = xDoc.Element("Datas");
