@@ -16,10 +16,10 @@ namespace ralvoto.Utils
         {
             XDocument xDoc = XDocument.Load(data_path);
             XElement xRoot = xDoc.Element("Datas");
-            XElement Blobs = xRoot.Element("Colors");
+            XElement xColors = xRoot.Element("Colors");
             List<string> allColor = new List<string>();
             // Descendants finds color elements at any depth under Colors, in document order.
-            foreach (XElement xe in Blobs.Descendants("color"))
+            foreach (XElement xe in xColors.Descendants("color"))
             {
                 allColor.Add(xe.Value);
             }
@@ -30,11 +30,11 @@ namespace ralvoto.Utils
         {
             XDocument xDoc = XDocument.Load(data_path);
             XElement xRoot = xDoc.Element("Datas");
-            XElement Blobs = xRoot.Element("Colors");
+            XElement xColors = xRoot.Element("Colors");
             int i = 0;
             // Values are written by position, so the list needs at least as many items as there
             // are color elements; extra items are ignored.
-            foreach (XElement xe in Blobs.Descendants("color"))
+            foreach (XElement xe in xColors.Descendants("color"))
             {
                 xe.SetValue(allColor[i]);
                 i++;
@@ -45,9 +45,9 @@ namespace ralvoto.Utils
         {
             XDocument xDoc = XDocument.Load(data_path);
             XElement xRoot = xDoc.Element("Datas");
-            XElement Blobs = xRoot.Element("Colors");
+            XElement xColors = xRoot.Element("Colors");
             // The attribute is created if it is absent.
-            Blobs.SetAttributeValue("default", color);
+            xColors.SetAttributeValue("default", color);
             xDoc.Save(data_path);
         }
 
@@ -55,25 +55,24 @@ namespace ralvoto.Utils
         {
             XDocument xDoc = XDocument.Load(data_path);
             XElement xRoot = xDoc.Element("Datas");
-            XElement Blobs = xRoot.Element("Colors");
+            XElement xColors = xRoot.Element("Colors");
             // This throws if the attribute is missing or is not an integer.
-            int def = int.Parse(Blobs.Attribute("default").Value);
-            return def;
+            return int.Parse(xColors.Attribute("default").Value);
         }
         public static int GetDefaultOpacity()
         {
             XDocument xDoc = XDocument.Load(data_path);
             XElement xRoot = xDoc.Element("Datas");
-            XElement Blobs = xRoot.Element("Opacity");
+            XElement xOpacity = xRoot.Element("Opacity");
             // Opacity must be stored as a whole number; a value such as 0.5 makes int.Parse throw.
-            return int.Parse(Blobs.Value);
+            return int.Parse(xOpacity.Value);
         }
         public static void SaveDefaultOpacity(string opacity)
         {
             XDocument xDoc = XDocument.Load(data_path);
             XElement xRoot = xDoc.Element("Datas");
-            XElement Blobs = xRoot.Element("Opacity");
-            Blobs.SetValue(opacity);
+            XElement xOpacity = xRoot.Element("Opacity");
+            xOpacity.SetValue(opacity);
             xDoc.Save(data_path);
         }
     }
