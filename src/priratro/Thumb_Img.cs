@@ -40,7 +40,7 @@ namespace priratro
             l.Add(this);
         }
 
-        public void SetWin(priratro.Window_InkCanvas w)
+        public void SetWin(Window_InkCanvas w)
         {
             _image_Edit.SetPWin(w);
         }

@@ -68,7 +68,7 @@ namespace priratro
 
             hwnd = new System.Windows.Interop.WindowInteropHelper(this).Handle;
             OldState = OldState == 0 ? GetWindowLong(hwnd, GWL_EXSTYLE) : OldState;
-            SetWindowLong(hwnd, GWL_EXSTYLE, (uint)(WS_EX_TRANSPARENT | WS_EX_LAYERED));
+            SetWindowLong(hwnd, GWL_EXSTYLE, WS_EX_TRANSPARENT | WS_EX_LAYERED);
 
             // 获取和设置窗体属性 WS_EX_TRANSPARENT, WS_EX_TOOLWINDOW, WS_EX_APPWINDOW, WS_EX_LAYERED
             // GetWindowLong()，SetWindowLong()
@@ -335,8 +335,7 @@ namespace priratro
                     border_kuang.Opacity = 0.1;
                     Color targetColor = Colors.White;
                     targetColor.A = 10;
-                    var brush = new SolidColorBrush(targetColor);
-                    border_kuang.Background = brush;
+                    border_kuang.Background = new SolidColorBrush(targetColor);
                     break;
                 default:
                     break;
@@ -469,7 +468,7 @@ namespace priratro
 
             return;
         }
-        public void ShowCaptureImg(BitmapSource bs, System.Windows.Point p)
+        public void ShowCaptureImg(BitmapSource bs, Point p)
         {
             Thumb_Img Thumb_Img_item = GetThumb_Img();
             Thumb_Img_item.SetCaptureImgSource(bs);
@@ -984,7 +983,7 @@ namespace priratro
             System.Drawing.Bitmap bitmap = CaptureScreen.GetCaptureImage(w, h, x, y);
             IntPtr hBitmap = bitmap.GetHbitmap();//创建Ibitmap句柄，  
             BitmapSource bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
-                System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             // GetHbitmap creates a GDI bitmap that the caller owns. It is freed once WPF has built
             // its BitmapSource from it.
             DeleteObject(hBitmap);

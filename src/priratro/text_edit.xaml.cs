@@ -152,7 +152,7 @@ namespace priratro
                 // Text made only of whitespace, including line breaks, counts as empty, and hiding
                 // also clears the document.
                 TextRange text = new TextRange(input.Document.ContentStart, input.Document.ContentEnd);
-                if (string.IsNullOrEmpty(System.Text.RegularExpressions.Regex.Replace(text.Text, @"\s", "")))
+                if (string.IsNullOrEmpty(Regex.Replace(text.Text, @"\s", "")))
                 {
                     this.Hide();
                 }
