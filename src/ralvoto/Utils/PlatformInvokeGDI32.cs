@@ -8,13 +8,13 @@ namespace ralvoto.Utils
         /// <summary>
         /// BitBlt raster-operation code that copies source pixels to the destination unchanged.
         /// </summary>
-        public const int SRCCOPY = 13369376;
+        public const int SRCCOPY = 0x00CC0020;
 
         [DllImport("gdi32.dll")]
         public static extern IntPtr DeleteDC(IntPtr hDc);
 
         [DllImport("gdi32.dll")]
-        public static extern IntPtr DeleteObject(IntPtr hDc);
+        public static extern IntPtr DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Copies a wDest by hDest block from xSrc,ySrc in the source DC to xDest,yDest in the
